@@ -5,6 +5,8 @@ namespace MathSpeakWrite {
 	using System.ComponentModel;
 	using System.Windows.Forms;
 
+	public delegate void AltDel(string name, string code);
+
 	/// <summary>
 	/// Summary description for AltsWindow.
 	/// </summary>

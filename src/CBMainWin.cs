@@ -11,6 +11,8 @@ using SpeechLib;
 
 namespace MathSpeakWrite
 {
+	public enum CBMode {Insert,Edit}
+
 	public class CBMainWin : System.Windows.Forms.Form
 	{
 		private bool lastWasHex=false;
@@ -155,6 +157,11 @@ namespace MathSpeakWrite
 			SD_upper.ReadData(upperPath);
 			SD_NumSym.ReadData(nsPath);
 			InitializeComponent();
+			redefineRelativePaths();
+			RelDrawingBase.initPFC();
+			bClearScreen_Click(null,null);
+			daRoot.aRoot.readTexArrays();
+			daRoot.aRoot.readMathMLArrays();
 		}
 
         /// <summary>
@@ -342,6 +349,7 @@ namespace MathSpeakWrite
             this.Controls.Add(this.Undo);
             this.Font = new System.Drawing.Font("Bookman Old Style", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
+            this.KeyPreview = true;
             this.Menu = this.mainMenu1;
             this.Name = "CBMainWin";
             this.Text = "Math Speak & Write";
@@ -580,6 +588,10 @@ namespace MathSpeakWrite
 			daTimer.Interval=TimerInt;
 			daTimer.Tick+=new EventHandler(this.T_TickEventHandler);
 			CITHandwriting.setupRecognition(dataPath);
+			objRecoContext=new SpSharedRecoContext();
+			grammar=objRecoContext.CreateGrammar(0);
+			grammar.DictationSetState(SpeechRuleState.SGDSActive);
+			objRecoContext.Recognition+=new _ISpeechRecoContextEvents_RecognitionEventHandler(this.Reco_Event);
 			mi_CITEnable_Click(sender,e);//enable the ink at start
 			mi_VoiceEnable_Click(sender,e);//turn the speech recognition on at the start
 		}

@@ -155,8 +155,8 @@ namespace MathSpeakWrite
 		}
 		public static void setupRecognition(string datapath)
 		{
-			// The path is passed as a char array without a terminating zero.
-			LoadAsRecognizer(datapath.ToCharArray());
+			// The char array reaches the recognizer as a C string, so it carries its own zero.
+			LoadAsRecognizer((datapath+"\0").ToCharArray());
 		}
 		
 		/// <summary>
@@ -212,6 +212,38 @@ namespace MathSpeakWrite
 			AddToTraining(xVals, yVals, xVals.Length);
 
 			return true;
+		}
+
+		/// <summary>
+		/// Returns the points of all the given strokes in order, turned from ink space into
+		/// pixels by the collector's renderer.
+		/// </summary>
+		private static Point[] pixelsFromStrokes(Strokes daStrokes, Graphics g, InkCollector ic)
+		{
+			System.Collections.ArrayList all = new System.Collections.ArrayList();
+			foreach (Stroke s in daStrokes)
+				all.AddRange(s.GetPoints());
+			Point[] points = (Point[])all.ToArray(typeof(Point));
+			ic.Renderer.InkSpaceToPixel(g, ref points);
+			return points;
+		}
+
+		public static int[] xCoordsFromStrokes(Strokes daStrokes, Graphics g, InkCollector ic)
+		{
+			Point[] points = pixelsFromStrokes(daStrokes, g, ic);
+			int[] xs = new int[points.Length];
+			for (int i = 0; i < points.Length; i++)
+				xs[i] = points[i].X;
+			return xs;
+		}
+
+		public static int[] yCoordsFromStrokes(Strokes daStrokes, Graphics g, InkCollector ic)
+		{
+			Point[] points = pixelsFromStrokes(daStrokes, g, ic);
+			int[] ys = new int[points.Length];
+			for (int i = 0; i < points.Length; i++)
+				ys[i] = points[i].Y;
+			return ys;
 		}
 	}
 }

@@ -658,16 +658,24 @@ namespace MathSpeakWrite
 		}
 	}	
 	
+	public enum KindOfSymbol { hand_upper, hand_lower, num_sym }
+
 	public class SymbolData
 	{
 		public System.Collections.ArrayList names;
 		public System.Collections.ArrayList codes;
 		public string lastfn;
+		public KindOfSymbol kind;
 		
 		public SymbolData()
 		{
 			names = new System.Collections.ArrayList();
 			codes = new System.Collections.ArrayList();
+		}
+
+		public SymbolData( KindOfSymbol kind ) : this()
+		{
+			this.kind = kind;
 		}
 
 		public void ReadData()

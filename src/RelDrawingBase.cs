@@ -470,12 +470,12 @@ public abstract class RelDrawingBase
 			else if (item == "@N" || item == "@n")
 			{
 				ret = new NRootRDB(sel, lvl);
-				pasPnt = ((NRootRDB) ret).rad;
+				pasPnt = (ColorBoxRDB) ((NRootRDB) ret).rad;
 			}
 			else if (item == "@S" || item == "@s")
 			{
 				ret = new SqrtRDB(sel, lvl);
-				pasPnt = ((SqrtRDB) ret).rad;
+				pasPnt = (ColorBoxRDB) ((SqrtRDB) ret).rad;
 			}
 			else if (item == "@2")
 			{
@@ -521,7 +521,7 @@ public abstract class RelDrawingBase
 				{
 					DivisionRDB temp;
 					ret = temp = new DivisionRDB(null,0);
-					pasPnt = temp.bot;
+					pasPnt = (ColorBoxRDB) temp.bot;
 				}
 				else
 				{
@@ -537,7 +537,7 @@ public abstract class RelDrawingBase
 					newOver.setTop(sel);
 					sel.next = new ColorBoxRDB(sel, sel.parents);
 					sel.listChangeParents(1,g);
-					pasPnt = newOver.bot;
+					pasPnt = (ColorBoxRDB) newOver.bot;
 					sel = ret = newOver;
 				}
 			}
