@@ -76,7 +76,7 @@ namespace MathSpeakWrite
 		private string nameParser(string name)
 		{
 			char[] delims = {'_', '.'};
-			int last = name.LastIndexOf("\\");
+			int last = name.LastIndexOfAny(new char[] {'\\', '/'});
 			if(last != -1)
 				name = name.Substring(last+1);
 
