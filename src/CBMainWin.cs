@@ -434,6 +434,7 @@ namespace MathSpeakWrite
 					{
 						selectedRDB.replaceSelfWith(retVal.listGetRoot().next,retVal);
 						selectedRDB=retVal;
+						daRoot.aRoot=selectedRDB.listGetRoot();
 						selectedRDB.addNeighborCBs();
 					}
 					gMode=CBMode.Insert;
