@@ -132,7 +132,14 @@ namespace MathSpeakWrite
 		{
 			ic=new InkCollector(inkPanel.Handle);
 			ic.Enabled=true;
+			// Shown from within this dialog's own loop, which would otherwise disable it.
+			BeginInvoke(new MethodInvoker(this.showChooser));
+		}
+
+		private void showChooser()
+		{
 			chooser.Show(this);
+			chooser.SetDesktopLocation(Location.X+Size.Width,Location.Y);
 		}
 
 		/// <summary>
