@@ -760,6 +760,7 @@ namespace MathSpeakWrite
 				{
 					System.Diagnostics.ProcessStartInfo pSI=new System.Diagnostics.ProcessStartInfo("pdflatex","-interaction=batchmode \""+texFile+"\"");
 					pSI.UseShellExecute=true;
+					pSI.WorkingDirectory=Path.GetDirectoryName(texFile);
 					System.Diagnostics.Process p=System.Diagnostics.Process.Start(pSI);
 					p.WaitForExit();
 				}
@@ -778,7 +779,7 @@ namespace MathSpeakWrite
 				}
 				try
 				{
-					System.Diagnostics.Process.Start(pdfFile);
+					System.Diagnostics.Process.Start("xdg-open","\""+pdfFile+"\"");
 				}
 				catch
 				{
