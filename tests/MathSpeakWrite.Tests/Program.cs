@@ -98,6 +98,7 @@ namespace MathSpeakWrite.Tests
 		{
 			ArrayList messages = new ArrayList();
 			int next = 0;
+			Form filled = null;
 			Timer t = new Timer();
 			t.Interval = 100;
 			t.Tick += delegate
@@ -110,8 +111,8 @@ namespace MathSpeakWrite.Tests
 						messages.Add(text.GetValue(f));
 						f.Close();
 					}
-					else if (f.GetType().Name == "DialogForm" && f.Visible)
-						fillFileDialog(f, fileNames[next++]);
+					else if (f.GetType().Name == "DialogForm" && f.Visible && f != filled)
+						fillFileDialog(filled = f, fileNames[next++]);
 				}
 			};
 			t.Start();
@@ -179,7 +180,8 @@ namespace MathSpeakWrite.Tests
 			foreach (Control c in f.Controls)
 				if (c is ComboBox && Math.Abs(c.Top - label.Top) < 10)
 					c.Text = fileName;
-			((Button)button).PerformClick();
+			// clicked once this tick is over, as a user's click comes from the loop
+			f.BeginInvoke(new MethodInvoker(((Button)button).PerformClick));
 		}
 
 		/// <summary>Writes on the collector's control with the pen, through the given pixels.</summary>
