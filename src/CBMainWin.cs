@@ -13,6 +13,26 @@ namespace MathSpeakWrite
 {
 	public enum CBMode {Insert,Edit}
 
+	/// <summary>
+	/// Lets a loaded .iMath file build only the formula's own types and the framework types they
+	/// hold, so that a file can't have any other object made.
+	/// </summary>
+	public class FormulaBinder : SerializationBinder
+	{
+		private static Type[] held={typeof(ArrayList),typeof(Font),typeof(FontStyle),typeof(GraphicsUnit)};
+
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			foreach(Type t in held)
+				if(t.FullName==typeName)
+					return t;
+			Type own=typeof(RootRDB).Assembly.GetType(typeName);
+			if(own!=null)
+				return own;
+			throw new SerializationException("Not part of a formula: "+typeName);
+		}
+	}
+
 	public class CBMainWin : System.Windows.Forms.Form
 	{
 		private bool lastWasHex=false;
@@ -671,12 +691,19 @@ namespace MathSpeakWrite
 			if(oFD.ShowDialog()==DialogResult.OK)
 			{
 				IFormatter formatter = new BinaryFormatter();
+				formatter.Binder=new FormulaBinder();
 				Stream stream = new FileStream(oFD.FileName, FileMode.Open);
-				ArrayList states=(ArrayList)formatter.Deserialize(stream);
-				daRoot=(RootRDB)states[0];
-				lastCB=(ColorBoxRDB)states[1];
-				selectedRDB=(RelDrawingBase)states[2];
-				stream.Close();
+				try
+				{
+					ArrayList states=(ArrayList)formatter.Deserialize(stream);
+					daRoot=(RootRDB)states[0];
+					lastCB=(ColorBoxRDB)states[1];
+					selectedRDB=(RelDrawingBase)states[2];
+				}
+				finally
+				{
+					stream.Close();
+				}
 				PpandC.Refresh();
 			}
 		}
