@@ -526,8 +526,8 @@ public abstract class RelDrawingBase
 				else
 				{
 					// The selected symbol becomes the top of a new fraction: the fraction takes
-					// its place, the symbol moves one level deeper, and writing continues in the
-					// bottom box.
+					// its place, the symbol moves one level deeper, what followed the symbol
+					// follows the fraction, and writing continues in the bottom box.
 					DivisionRDB newOver = new DivisionRDB(sel.prev, sel.parents);
 					if (sel.prev != null)
 					{
@@ -535,6 +535,8 @@ public abstract class RelDrawingBase
 					}
 					sel.prev = newOver;
 					newOver.setTop(sel);
+					if (sel.next != null)
+						newOver.replaceRefFor(newOver.next, sel.next);
 					sel.next = new ColorBoxRDB(sel, sel.parents);
 					sel.listChangeParents(1,g);
 					pasPnt = (ColorBoxRDB) newOver.bot;
@@ -545,13 +547,13 @@ public abstract class RelDrawingBase
 			else 
 				ret = new SymbolRDB(sel, lvl, item, g);
 
-			// Without a target box the new element is appended after the selection; with one it
-			// replaces that box in its parent.
+			// Without a target box the new element is put in after the selection, ahead of what
+			// followed it; with one it replaces that box in its parent.
 			if (lastCB == null)
 			{
 				if (sel != ret)
 				{
-					sel.next = ret;
+					sel.insertRDBAfter(ret, ret);
 				}
 			}
 			if(lastCB != null)

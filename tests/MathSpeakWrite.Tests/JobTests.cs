@@ -334,6 +334,22 @@ namespace MathSpeakWrite.Tests
 			Assert.Equal("591", p.Tex);
 		}
 
+		[Theory]
+		[InlineData("@O y", "\\frac{\\rm{x}}{\\rm{y}} + 1")]
+		[InlineData("@2 y", "\\rm{x}^{2} \\rm{y} + 1")]
+		public void Speech_WithTheSuperscriptBoxOfASymbolClickedKeepsWhatFollowsIt(string phrase, string tex)
+		{
+			p.Type("x+1");
+			tap(2, 205);
+			RelDrawingBase x = (RelDrawingBase)Program.Get(p.Win, "selectedRDB");
+			tap((int)x.width + 11, 189);
+			Assert.Same(Program.Get(x, "exp"), Program.Get(p.Win, "lastCB"));
+			p.Click("mi_VoiceEnable_Click");
+			SpeechLib.SpSharedRecoContext.hear(phrase);
+			Application.DoEvents();
+			Assert.Equal(tex, p.Tex);
+		}
+
 		[Fact]
 		public void InstalledFonts_ListsTheFontFamilies()
 		{
