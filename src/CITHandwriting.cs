@@ -179,9 +179,8 @@ namespace MathSpeakWrite
 			xVals = xCoordsFromStrokes(daStrokes, g, ic);
 			yVals = yCoordsFromStrokes(daStrokes, g, ic);
 			
-			// The count passed is one less than the number of points, so the last collected point
-			// is not given to the recognizer; addToTrainingFromStrokes passes the full length.
-			LoadProfWithRec(xVals,yVals,xVals.Length-1);
+			// Every collected point is given to the recognizer, as addToTrainingFromStrokes does.
+			LoadProfWithRec(xVals,yVals,xVals.Length);
 
 			for(int i=0; i<10; i++)
 			{

@@ -154,6 +154,11 @@ namespace MathSpeakWrite.Tests
 			Assert.Equal(new string[] { "v", "B", null, null, null, null, null, null, null, null },
 				CITHandwriting.RecognizeFromInk(written(ic, bigVee), g, ic));
 			Assert.Equal("B", CITHandwriting.RecognizeFromInk(written(ic, bar), g, ic)[0]);
+			// the first half of the vee is nearer the bar: only the last point makes it a vee
+			Point[] halfAndTop = new Point[12];
+			Array.Copy(vee, halfAndTop, 11);
+			halfAndTop[11] = vee[20];
+			Assert.Equal("v", CITHandwriting.RecognizeFromInk(written(ic, halfAndTop), g, ic)[0]);
 			CITHandwriting.ClearTraining();
 			CITHandwriting.setupRecognition(Program.Data + "\\");
 			panel.Dispose();
