@@ -21,9 +21,8 @@ namespace MathSpeakWrite
 			for(int i = 0;i<files.Length;i++)
 			{
 				string parsedName = nameParser(files[i]);
-				// Hashtable.Add throws on a duplicate key, so two files that parse to the same
-				// name make the reload fail.
-				filesTable.Add(parsedName,parsedName);
+				// Two files may parse to the same name, as "eq.tex" and "eq.pdf" do; it is kept once.
+				filesTable[parsedName]=parsedName;
 			}
 		}
 

@@ -89,7 +89,7 @@ namespace MathSpeakWrite.Tests
 		{
 			string dir = Path.Combine(Program.Data, "names");
 			Directory.CreateDirectory(dir);
-			foreach (string file in new string[] { "_a.0", "A.0", "@x61.0", "_upper.gif" })
+			foreach (string file in new string[] { "_a.0", "A.0", "@x61.0", "_upper.gif", "A.tex" })
 				File.WriteAllText(Path.Combine(dir, file), "");
 			NameChecker nc = new NameChecker(dir + "\\");
 			Assert.True(nc.containsName("a") && nc.containsName("A") && nc.containsName("@x61") && nc.containsName("upper"));
