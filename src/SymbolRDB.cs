@@ -291,7 +291,7 @@ namespace MathSpeakWrite
 			if(TexSymbol!=null)
 				myTeX+=TexSymbol;
 			else
-				myTeX+=foundPureText;
+				myTeX+=foundPureText.Replace("&","\\&");
 			if(underlineOn)
 				myTeX+="}";
 			if((!boldOn) && (!italicOn))
@@ -331,7 +331,7 @@ namespace MathSpeakWrite
 			if(MMLSymbol!=null)
 				myMML+="<m:mi>"+ MMLSymbol+"</m:mi>";
 			else
-				myMML+="<m:mi>"+ foundPureText+"</m:mi>";
+				myMML+="<m:mi>"+ foundPureText.Replace("&","&amp;").Replace("<","&lt;")+"</m:mi>";
 			if(underlineOn)
 				myMML += "<m:mo> &#x0332; </m:mo> </m:munder>";
 			if(boldOn)

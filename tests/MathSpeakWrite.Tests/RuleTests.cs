@@ -44,6 +44,7 @@ namespace MathSpeakWrite.Tests
 		[InlineData("x @O y", "\\frac{\\rm{x}}{\\rm{y}}", "<m:mfrac><m:mrow><m:mi>x</m:mi></m:mrow><m:mrow><m:mi>y</m:mi></m:mrow></m:mfrac>")]
 		[InlineData("@O y", "\\frac{}{\\rm{y}}", "<m:mfrac><m:mrow></m:mrow><m:mrow><m:mi>y</m:mi></m:mrow></m:mfrac>")]
 		[InlineData("@x61 + @xF2", "\\alpha + \\int", "<m:mi>&#x3B1;</m:mi><m:mi>+</m:mi><m:mi>&#x222B;</m:mi>")]
+		[InlineData("1 < 2 & 3", "1 < 2 \\& 3", "<m:mi>1</m:mi><m:mi>&lt;</m:mi><m:mi>2</m:mi><m:mi>&amp;</m:mi><m:mi>3</m:mi>")]
 		[InlineData("@B x", "\\bf{x}", "<m:mstyle fontweight=\"bold\"><m:mi>x</m:mi></m:mstyle>")]
 		[InlineData("@U x", "\\rm{\\underline{x}}", "<m:munder><m:mi>x</m:mi><m:mo> &#x0332; </m:mo> </m:munder>")]
 		[InlineData("@B @I x", "x", "<m:mstyle fontweight=\"bold\" fontstyle=\"italic\"><m:mi>x</m:mi></m:mstyle>")]
