@@ -65,11 +65,9 @@ public abstract class RelDrawingBase
 
 	public static float max (float a, float b, float c)
 	{
-		// On ties between the largest values this falls through to c, which is still a maximum
-		// only when c equals them.
-		if (a > b && a > c)
+		if (a >= b && a >= c)
 			return a;
-		if (b > a && b > c)
+		if (b >= a && b >= c)
 			return b;
 		return c;
 	}
