@@ -629,8 +629,8 @@ namespace MathSpeakWrite
 		/// it.
 		/// </summary>
 		public SqrtRDB(RelDrawingBase prev, int num_parents, RelDrawingBase next, RelDrawingBase radicand)
-		  : base(prev, num_parents, next, radicand, null) {
-			deg = new ColorBoxRDB(this, num_parents + 4);
+		  : base(prev, num_parents, next, radicand, new ColorBoxRDB(null, num_parents + 4)) {
+			deg.prev = this;
 			}
 		public SqrtRDB(RelDrawingBase prev, int num_parents) : base(prev, num_parents) {
 			rad = new ColorBoxRDB(this, num_parents + 1);
