@@ -135,9 +135,12 @@ namespace MathSpeakWrite
 		{
 			if (wasClickedOn(x, y, click_x, click_y))
 				return this;
-			else if (next != null)
+			// The next element is looked for where listDraw puts it.
+			else if (next != null && drawSelf)
 				return next.listRDBAtCoords(x + width+hbuf, y, 
                         click_x, click_y, g);
+			else if (next != null)
+				return next.listRDBAtCoords(x, y, click_x, click_y, g);
 			else
 				return null;
 		}
