@@ -117,6 +117,7 @@ namespace MathSpeakWrite
 		{
 			Graphics g=PpandC.CreateGraphics();
 			RelDrawingBase aRDB=daRoot.intersectsWith(x-PpandC.AutoScrollPosition.X,y,g);
+			g.Dispose();
 			if(aRDB==null)
 				return;
 			Console.WriteLine("On UP: Clearing Screen");
@@ -850,6 +851,7 @@ namespace MathSpeakWrite
 			g.Clear(System.Drawing.Color.LightSteelBlue);
 			g.Transform=new System.Drawing.Drawing2D.Matrix(1,0,0,1,PpandC.AutoScrollPosition.X,PpandC.AutoScrollPosition.Y);
 			daRoot.drawAll(g);
+			g.Dispose();
 		}
 
 		private void Reco_Event(int StreamNum, object StreamPos, SpeechLib.SpeechRecognitionType RecType,

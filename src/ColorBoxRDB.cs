@@ -85,7 +85,7 @@ namespace MathSpeakWrite
 		public override float listHeightBelowDrawY()
 		{
 			if (next != null)
-				return Math.Max(height,next.listHeightBelowDrawY());
+				return Math.Max(drawSelf ? height : 0,next.listHeightBelowDrawY());
 			else if(drawSelf)
 				return height;
 			else

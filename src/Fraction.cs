@@ -412,7 +412,7 @@ namespace MathSpeakWrite
 				deg = degCB;
 			}
 			if ((rad == null) || (rad.GetType() != typeof(ColorBoxRDB))) {
-				ColorBoxRDB radCB = new ColorBoxRDB(this, parents);
+				ColorBoxRDB radCB = new ColorBoxRDB(this, parents + 1);
 				if (rad != null) {
 					radCB.next = rad;
 					rad.prev = radCB;
@@ -709,6 +709,10 @@ namespace MathSpeakWrite
 				}
 			}
 			catch(IOException) {}
+			finally
+			{
+				sr.Close();
+			}
 		}
 		
 		public string NameN( int n )

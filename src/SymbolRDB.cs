@@ -143,6 +143,7 @@ namespace MathSpeakWrite
 		{
 			this.parents +=delta;
 			this.setFonts();
+			this.height = 0;
 			this.recalcDimensions(g);
 			this.next.listChangeParents(delta,g);
 			this.exp.listChangeParents(delta,g);
@@ -720,7 +721,7 @@ namespace MathSpeakWrite
 		public float strHeight(Graphics g, string s,Font normalF,Font greekF)
 		{
 			// The current height is one of the values compared, so a height set by growth never
-			// shrinks back here. A symbol that once grew stays at least that tall.
+			// shrinks back here; listChangeParents clears it when the font changes.
 			return RelDrawingBase.max(normalF.Height,greekF.Height,this.height);
 		}
 		public float strWidth(Graphics g, string s,Font normalF,Font greekF)
@@ -793,6 +794,7 @@ namespace MathSpeakWrite
 						greekFUse = new Font(greekF.Name , greekF.SizeInPoints,useStyle);
 					presx+=SymbolRDB.charWidth(myChar,g,greekFUse);//we can pass the char itself, instead
 					//of a string
+					greekFUse.Dispose();
 					return this.strWidthRec(g,s.Substring(4),useStyle, normalF,greekF,presx);
 
 				}
@@ -823,6 +825,7 @@ namespace MathSpeakWrite
 				else
 					normalFUse = new Font(normalF.Name , normalF.SizeInPoints,useStyle);
 				presx+=SymbolRDB.charWidth(s[0],g,normalFUse);
+				normalFUse.Dispose();
 				// A space ends any bold, italic or underline run, so a style code applies only up
 				// to the next space.
 				if(s[0] == ' ')
@@ -893,6 +896,7 @@ namespace MathSpeakWrite
 						greekFUse = new Font(greekF.Name , greekF.SizeInPoints,useStyle);
 					g.DrawString(myChar.ToString(),greekFUse,RelDrawingBase.b,presx,y);
 					presx+=SymbolRDB.charWidth(myChar,g,greekFUse);
+					greekFUse.Dispose();
 					return this.drawAString(g,s.Substring(4),useStyle,normalF,greekF,presx,y);
 
 				}
@@ -923,6 +927,7 @@ namespace MathSpeakWrite
 					normalFUse = new Font(normalF.Name , normalF.SizeInPoints,useStyle);
 				g.DrawString(s[0].ToString(),normalFUse,RelDrawingBase.b,presx,y);
 				presx+=SymbolRDB.charWidth(s[0],g,normalFUse);
+				normalFUse.Dispose();
 				if(s[0] == ' ')
 				{
 					useStyle=FontStyle.Regular;
