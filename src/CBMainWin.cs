@@ -451,7 +451,7 @@ namespace MathSpeakWrite
 				{
 					selectedRDB.removeNeighborCBs();
 					RelDrawingBase retVal=RelDrawingBase.addWithStr(text,new ColorBoxRDB(null,selectedRDB.parents),null,g);
-					if(retVal!=null)
+					if(retVal!=null&&retVal.listGetRoot().next!=null)
 					{
 						selectedRDB.replaceSelfWith(retVal.listGetRoot().next,retVal);
 						selectedRDB=retVal;

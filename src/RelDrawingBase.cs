@@ -451,15 +451,15 @@ public abstract class RelDrawingBase
 			RelDrawingBase ret = sel;
 			ColorBoxRDB pasPnt = null;
 
+			// Each call handles one token, then removes it and recurses, so strs is emptied as the
+			// equation is built.
+			if (strs.Count == 0)
+				return sel;
 			int lvl;
 			if (lastCB != null)
 				lvl = lastCB.parents;
 			else
 				lvl = sel.parents;
-			// Each call handles one token, then removes it and recurses, so strs is emptied as the
-			// equation is built.
-			if (strs.Count == 0)
-				return sel;
 			string item = (string) strs[0];
 			// Division, nth root and square root become new elements; for the roots the radicand
 			// box is passed on so the next token goes inside.
@@ -496,7 +496,7 @@ public abstract class RelDrawingBase
 			}
 			else if (item == "@L" || item == "@l")
 			{
-				if (sel.GetType() == typeof(SymbolRDB))
+				if (sel != null && sel.GetType() == typeof(SymbolRDB))
 				{
 					pasPnt = new ColorBoxRDB(sel, 1 + 
 						sel.parents);
@@ -505,7 +505,7 @@ public abstract class RelDrawingBase
 			}
 			else if (item == "@P" || item == "@p")
 			{
-				if (sel.GetType() == typeof(SymbolRDB))
+				if (sel != null && sel.GetType() == typeof(SymbolRDB))
 				{
 					pasPnt = new ColorBoxRDB(sel, 1 +
 						sel.parents);

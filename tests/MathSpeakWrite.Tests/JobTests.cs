@@ -82,6 +82,8 @@ namespace MathSpeakWrite.Tests
 		[Fact]
 		public void Typing_EntersSymbolsAndCodesAfterTheSelection()
 		{
+			p.Type("@P@L@2");
+			Assert.Equal("", p.Tex);
 			p.Type("x+1@D");
 			Assert.Equal("\\rm{x} + 1 \\frac{}{}", p.Tex);
 			p.Type("\b");
@@ -116,6 +118,9 @@ namespace MathSpeakWrite.Tests
 		{
 			p.Type("x+1");
 			tap(2, 205);
+			p.Click("b_Edit_Click");
+			p.Type(" ");
+			Assert.Equal("\\rm{x} + 1", p.Tex);
 			p.Click("b_Edit_Click");
 			p.Type("7");
 			Assert.Equal("7 + 1", p.Tex);
