@@ -227,29 +227,29 @@ namespace MathSpeakWrite
 		public override string listConvertToMathML ()
 		{
 			string myMML = "";
-			string mySubTeX = this.sub.listConvertToMathML();
-			string myExpTeX = this.exp.listConvertToMathML();
+			string mySubMML = this.sub.listConvertToMathML();
+			string myExpMML = this.exp.listConvertToMathML();
 			// MathML needs msubsup, msub or msup, depending on which scripts have content.
-			if(mySubTeX!="" && myExpTeX!="")
+			if(mySubMML!="" && myExpMML!="")
 			{
 				myMML+="<m:msubsup>";
 				myMML+=this.textToMathML();
-				myMML+="<m:mrow>"+mySubTeX+"</m:mrow>";
-				myMML+="<m:mrow>"+myExpTeX+"</m:mrow>";
+				myMML+="<m:mrow>"+mySubMML+"</m:mrow>";
+				myMML+="<m:mrow>"+myExpMML+"</m:mrow>";
 				myMML+="</m:msubsup>";
 			}
-			else if(mySubTeX!="")
+			else if(mySubMML!="")
 			{
 				myMML += "<m:msub>";
 				myMML +=this.textToMathML();
-				myMML += "<m:mrow>"+mySubTeX+"</m:mrow>";
+				myMML += "<m:mrow>"+mySubMML+"</m:mrow>";
 				myMML += "</m:msub>";
 			}
-			else if(myExpTeX!="")
+			else if(myExpMML!="")
 			{
 				myMML += "<m:msup>";
 				myMML +=this.textToMathML();
-				myMML += "<m:mrow>"+myExpTeX+"</m:mrow>";
+				myMML += "<m:mrow>"+myExpMML+"</m:mrow>";
 				myMML += "</m:msup>";
 			}
 			else
