@@ -729,7 +729,6 @@ namespace MathSpeakWrite
 				outStr.WriteLine("</HTML>");
 				outStr.Flush();
 				outStr.Close();
-				string somethang=Directory.GetCurrentDirectory();
 				System.Diagnostics.Process.Start("iexplore","\"file://"+sFD.FileName+"\"");
 			}
 		}

@@ -189,8 +189,7 @@ namespace MathSpeakWrite
 				{
 					// The buffer is reused across choices, so only the characters up to the first
 					// zero belong to this name.
-					string result = new String(buf, 0, CStringLength(buf));
-					res[i] = result;
+					res[i] = new String(buf, 0, CStringLength(buf));
 				}
 			}
 			return res;

@@ -390,8 +390,7 @@ namespace MathSpeakWrite
 		public bool isHex()
 		{
 			int temp1 = this.text.IndexOf("@x");
-			int temp2 = this.text.IndexOf("@x");
-			if(temp1==-1 && temp2 ==-1)
+			if(temp1==-1)
 				return false;
 			else 
 				return true;
@@ -783,8 +782,7 @@ namespace MathSpeakWrite
 					uint thefirstbyte  = Convert.ToUInt32(s[2].ToString(),16);
 					uint thesecondbyte = Convert.ToUInt32(s[3].ToString(),16);
 					uint num = thefirstbyte*16+thesecondbyte;
-					int myInt = (int)num;
-					char myChar=(char)myInt;
+					char myChar=(char)num;
 					Font greekFUse;
 					// A grown glyph gets a font sized in pixels from newHeight. Otherwise the font
 					// keeps its size in points and only the style changes.
@@ -887,8 +885,7 @@ namespace MathSpeakWrite
 					uint thefirstbyte  = Convert.ToUInt32(s[2].ToString(),16);
 					uint thesecondbyte = Convert.ToUInt32(s[3].ToString(),16);
 					uint num = thefirstbyte*16+thesecondbyte;
-					int myInt = (int)num;
-					char myChar=(char)myInt;
+					char myChar=(char)num;
 					Font greekFUse;
 					if(newHeight!=-1)
 						greekFUse = new Font(greekF.Name , newHeight,useStyle,GraphicsUnit.Pixel);
