@@ -11,7 +11,7 @@ namespace MathSpeakWrite
 	/// to tweek the recognizer, this is one file you will need
 	/// </summary>
 
-	public partial class CITHandwriting
+	public class CITHandwriting
 	{
 		#region testing_functions
 		[DllImport("WinCitDll.dll")]
